@@ -8,7 +8,7 @@ using System.Data.SqlClient;
 
 namespace SyncGenDemo
 {
-	public class SyncGenDemoSampleDataCacheCacheClientSyncProvider : SqlCeClientSyncProvider
+	public partial class SyncGenDemoSampleDataCacheCacheClientSyncProvider : SqlCeClientSyncProvider
 	{
 		public SyncGenDemoSampleDataCacheCacheClientSyncProvider()
 		{
@@ -25,6 +25,8 @@ namespace SyncGenDemo
             this.ConnectionString = connectionString;
             this.OnInitialized();
         }
+
+        partial void OnInitialized();
     }
 
 }
