@@ -12,9 +12,7 @@ CREATE SEQUENCE dbo.sync_anchor;
 DELIMITER //
 
 CREATE PROCEDURE dbo.sync_sp_SelectNewAnchor(OUT sync_new_received_anchor BIGINT)
-BEGIN
-    SET sync_new_received_anchor = NEXTVAL(dbo.sync_anchor);
-END //
+    SET sync_new_received_anchor = NEXTVAL(dbo.sync_anchor) //
 
 -- Artifact
 
@@ -44,16 +42,11 @@ BEGIN
 END //
 
 CREATE TRIGGER dbo.Artifact_sync_update BEFORE UPDATE ON dbo.Artifact FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER dbo.Artifact_sync_delete AFTER DELETE ON dbo.Artifact FOR EACH ROW
-BEGIN
     REPLACE INTO dbo.Artifact_tombstone (ArtifactId, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.ArtifactId, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.ArtifactId, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE dbo.sync_sp_Artifact_ApplyInsert(ArtifactId CHAR(36), ArtifactName VARCHAR(100), ArtifactDescr VARCHAR(500),
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -91,43 +84,33 @@ BEGIN
 END //
 
 CREATE PROCEDURE dbo.sync_sp_Artifact_GetUpdateConflict(ArtifactId CHAR(36))
-BEGIN
-    SELECT t.ArtifactId, t.ArtifactName, t.ArtifactDescr FROM dbo.Artifact t WHERE t.ArtifactId = ArtifactId;
-END //
+    SELECT t.ArtifactId, t.ArtifactName, t.ArtifactDescr FROM dbo.Artifact t WHERE t.ArtifactId = ArtifactId //
 
 CREATE PROCEDURE dbo.sync_sp_Artifact_GetDeleteConflict(ArtifactId CHAR(36), sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId FROM dbo.Artifact_tombstone t
-        WHERE t.ArtifactId = ArtifactId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.ArtifactId = ArtifactId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE dbo.sync_sp_Artifact_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId, t.ArtifactName, t.ArtifactDescr FROM dbo.Artifact t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE dbo.sync_sp_Artifact_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId, t.ArtifactName, t.ArtifactDescr FROM dbo.Artifact t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE dbo.sync_sp_Artifact_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId FROM dbo.Artifact_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 -- ArtifactDocument
 
@@ -157,16 +140,11 @@ BEGIN
 END //
 
 CREATE TRIGGER dbo.ArtifactDocument_sync_update BEFORE UPDATE ON dbo.ArtifactDocument FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER dbo.ArtifactDocument_sync_delete AFTER DELETE ON dbo.ArtifactDocument FOR EACH ROW
-BEGIN
     REPLACE INTO dbo.ArtifactDocument_tombstone (ArtifactId, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.ArtifactId, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.ArtifactId, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE dbo.sync_sp_ArtifactDocument_ApplyInsert(ArtifactId CHAR(36), ArtifactFile LONGBLOB, DocumentName VARCHAR(255),
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -204,43 +182,33 @@ BEGIN
 END //
 
 CREATE PROCEDURE dbo.sync_sp_ArtifactDocument_GetUpdateConflict(ArtifactId CHAR(36))
-BEGIN
-    SELECT t.ArtifactId, t.ArtifactFile, t.DocumentName FROM dbo.ArtifactDocument t WHERE t.ArtifactId = ArtifactId;
-END //
+    SELECT t.ArtifactId, t.ArtifactFile, t.DocumentName FROM dbo.ArtifactDocument t WHERE t.ArtifactId = ArtifactId //
 
 CREATE PROCEDURE dbo.sync_sp_ArtifactDocument_GetDeleteConflict(ArtifactId CHAR(36), sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId FROM dbo.ArtifactDocument_tombstone t
-        WHERE t.ArtifactId = ArtifactId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.ArtifactId = ArtifactId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE dbo.sync_sp_ArtifactDocument_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId, t.ArtifactFile, t.DocumentName FROM dbo.ArtifactDocument t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE dbo.sync_sp_ArtifactDocument_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId, t.ArtifactFile, t.DocumentName FROM dbo.ArtifactDocument t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE dbo.sync_sp_ArtifactDocument_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.ArtifactId FROM dbo.ArtifactDocument_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 -- Customer
 
@@ -272,16 +240,11 @@ BEGIN
 END //
 
 CREATE TRIGGER Sales.Customer_sync_update BEFORE UPDATE ON Sales.Customer FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER Sales.Customer_sync_delete AFTER DELETE ON Sales.Customer FOR EACH ROW
-BEGIN
     REPLACE INTO Sales.Customer_tombstone (CustomerId, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.CustomerId, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.CustomerId, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE Sales.sync_sp_Customer_ApplyInsert(CustomerId CHAR(36), ArtifactId CHAR(36), CustomerName VARCHAR(100), SalesPerson VARCHAR(100), CustomerType VARCHAR(50),
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -319,43 +282,33 @@ BEGIN
 END //
 
 CREATE PROCEDURE Sales.sync_sp_Customer_GetUpdateConflict(CustomerId CHAR(36))
-BEGIN
-    SELECT t.CustomerId, t.ArtifactId, t.CustomerName, t.SalesPerson, t.CustomerType FROM Sales.Customer t WHERE t.CustomerId = CustomerId;
-END //
+    SELECT t.CustomerId, t.ArtifactId, t.CustomerName, t.SalesPerson, t.CustomerType FROM Sales.Customer t WHERE t.CustomerId = CustomerId //
 
 CREATE PROCEDURE Sales.sync_sp_Customer_GetDeleteConflict(CustomerId CHAR(36), sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId FROM Sales.Customer_tombstone t
-        WHERE t.CustomerId = CustomerId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.CustomerId = CustomerId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE Sales.sync_sp_Customer_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId, t.ArtifactId, t.CustomerName, t.SalesPerson, t.CustomerType FROM Sales.Customer t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE Sales.sync_sp_Customer_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId, t.ArtifactId, t.CustomerName, t.SalesPerson, t.CustomerType FROM Sales.Customer t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE Sales.sync_sp_Customer_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId FROM Sales.Customer_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 -- CustomerContact
 
@@ -386,16 +339,11 @@ BEGIN
 END //
 
 CREATE TRIGGER Sales.CustomerContact_sync_update BEFORE UPDATE ON Sales.CustomerContact FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER Sales.CustomerContact_sync_delete AFTER DELETE ON Sales.CustomerContact FOR EACH ROW
-BEGIN
     REPLACE INTO Sales.CustomerContact_tombstone (CustomerId, PhoneType, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.CustomerId, OLD.PhoneType, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.CustomerId, OLD.PhoneType, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE Sales.sync_sp_CustomerContact_ApplyInsert(CustomerId CHAR(36), PhoneType VARCHAR(50), PhoneNumber VARCHAR(50),
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -433,43 +381,33 @@ BEGIN
 END //
 
 CREATE PROCEDURE Sales.sync_sp_CustomerContact_GetUpdateConflict(CustomerId CHAR(36), PhoneType VARCHAR(50))
-BEGIN
-    SELECT t.CustomerId, t.PhoneType, t.PhoneNumber FROM Sales.CustomerContact t WHERE t.CustomerId = CustomerId AND t.PhoneType = PhoneType;
-END //
+    SELECT t.CustomerId, t.PhoneType, t.PhoneNumber FROM Sales.CustomerContact t WHERE t.CustomerId = CustomerId AND t.PhoneType = PhoneType //
 
 CREATE PROCEDURE Sales.sync_sp_CustomerContact_GetDeleteConflict(CustomerId CHAR(36), PhoneType VARCHAR(50), sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId, t.PhoneType FROM Sales.CustomerContact_tombstone t
-        WHERE t.CustomerId = CustomerId AND t.PhoneType = PhoneType AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.CustomerId = CustomerId AND t.PhoneType = PhoneType AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE Sales.sync_sp_CustomerContact_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId, t.PhoneType, t.PhoneNumber FROM Sales.CustomerContact t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE Sales.sync_sp_CustomerContact_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId, t.PhoneType, t.PhoneNumber FROM Sales.CustomerContact t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE Sales.sync_sp_CustomerContact_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.CustomerId, t.PhoneType FROM Sales.CustomerContact_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 -- OrderHeader
 
@@ -500,16 +438,11 @@ BEGIN
 END //
 
 CREATE TRIGGER Sales.OrderHeader_sync_update BEFORE UPDATE ON Sales.OrderHeader FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER Sales.OrderHeader_sync_delete AFTER DELETE ON Sales.OrderHeader FOR EACH ROW
-BEGIN
     REPLACE INTO Sales.OrderHeader_tombstone (OrderId, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.OrderId, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.OrderId, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderHeader_ApplyInsert(OrderId CHAR(36), CustomerId CHAR(36), OrderDate DATETIME, OrderStatus VARCHAR(50),
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -547,43 +480,33 @@ BEGIN
 END //
 
 CREATE PROCEDURE Sales.sync_sp_OrderHeader_GetUpdateConflict(OrderId CHAR(36))
-BEGIN
-    SELECT t.OrderId, t.CustomerId, t.OrderDate, t.OrderStatus FROM Sales.OrderHeader t WHERE t.OrderId = OrderId;
-END //
+    SELECT t.OrderId, t.CustomerId, t.OrderDate, t.OrderStatus FROM Sales.OrderHeader t WHERE t.OrderId = OrderId //
 
 CREATE PROCEDURE Sales.sync_sp_OrderHeader_GetDeleteConflict(OrderId CHAR(36), sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId FROM Sales.OrderHeader_tombstone t
-        WHERE t.OrderId = OrderId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.OrderId = OrderId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderHeader_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId, t.CustomerId, t.OrderDate, t.OrderStatus FROM Sales.OrderHeader t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderHeader_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId, t.CustomerId, t.OrderDate, t.OrderStatus FROM Sales.OrderHeader t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderHeader_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId FROM Sales.OrderHeader_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 -- OrderDetail
 
@@ -615,16 +538,11 @@ BEGIN
 END //
 
 CREATE TRIGGER Sales.OrderDetail_sync_update BEFORE UPDATE ON Sales.OrderDetail FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER Sales.OrderDetail_sync_delete AFTER DELETE ON Sales.OrderDetail FOR EACH ROW
-BEGIN
     REPLACE INTO Sales.OrderDetail_tombstone (OrderId, OrderDetailId, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.OrderId, OLD.OrderDetailId, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.OrderId, OLD.OrderDetailId, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderDetail_ApplyInsert(OrderId CHAR(36), OrderDetailId INT, Product VARCHAR(100), Quantity INT,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -662,43 +580,33 @@ BEGIN
 END //
 
 CREATE PROCEDURE Sales.sync_sp_OrderDetail_GetUpdateConflict(OrderId CHAR(36), OrderDetailId INT)
-BEGIN
-    SELECT t.OrderId, t.OrderDetailId, t.Product, t.Quantity FROM Sales.OrderDetail t WHERE t.OrderId = OrderId AND t.OrderDetailId = OrderDetailId;
-END //
+    SELECT t.OrderId, t.OrderDetailId, t.Product, t.Quantity FROM Sales.OrderDetail t WHERE t.OrderId = OrderId AND t.OrderDetailId = OrderDetailId //
 
 CREATE PROCEDURE Sales.sync_sp_OrderDetail_GetDeleteConflict(OrderId CHAR(36), OrderDetailId INT, sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId, t.OrderDetailId FROM Sales.OrderDetail_tombstone t
-        WHERE t.OrderId = OrderId AND t.OrderDetailId = OrderDetailId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.OrderId = OrderId AND t.OrderDetailId = OrderDetailId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderDetail_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId, t.OrderDetailId, t.Product, t.Quantity FROM Sales.OrderDetail t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderDetail_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId, t.OrderDetailId, t.Product, t.Quantity FROM Sales.OrderDetail t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE Sales.sync_sp_OrderDetail_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.OrderId, t.OrderDetailId FROM Sales.OrderDetail_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 -- Vendor
 
@@ -729,16 +637,11 @@ BEGIN
 END //
 
 CREATE TRIGGER Sales.Vendor_sync_update BEFORE UPDATE ON Sales.Vendor FOR EACH ROW
-BEGIN
-    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor);
-    SET NEW.sync_update_client = @sync_client_id;
-END //
+    SET NEW.sync_update_anchor = NEXTVAL(dbo.sync_anchor), NEW.sync_update_client = @sync_client_id //
 
 CREATE TRIGGER Sales.Vendor_sync_delete AFTER DELETE ON Sales.Vendor FOR EACH ROW
-BEGIN
     REPLACE INTO Sales.Vendor_tombstone (VendorId, sync_delete_anchor, sync_delete_client)
-        VALUES (OLD.VendorId, NEXTVAL(dbo.sync_anchor), @sync_client_id);
-END //
+        VALUES (OLD.VendorId, NEXTVAL(dbo.sync_anchor), @sync_client_id) //
 
 CREATE PROCEDURE Sales.sync_sp_Vendor_ApplyInsert(VendorId CHAR(36), VendorName VARCHAR(100), CreditRating TINYINT UNSIGNED, PreferredVendor BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), OUT sync_row_count INT)
@@ -776,42 +679,32 @@ BEGIN
 END //
 
 CREATE PROCEDURE Sales.sync_sp_Vendor_GetUpdateConflict(VendorId CHAR(36))
-BEGIN
-    SELECT t.VendorId, t.VendorName, t.CreditRating, t.PreferredVendor FROM Sales.Vendor t WHERE t.VendorId = VendorId;
-END //
+    SELECT t.VendorId, t.VendorName, t.CreditRating, t.PreferredVendor FROM Sales.Vendor t WHERE t.VendorId = VendorId //
 
 CREATE PROCEDURE Sales.sync_sp_Vendor_GetDeleteConflict(VendorId CHAR(36), sync_last_received_anchor BIGINT)
-BEGIN
     SELECT t.VendorId FROM Sales.Vendor_tombstone t
-        WHERE t.VendorId = VendorId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0);
-END //
+        WHERE t.VendorId = VendorId AND t.sync_delete_anchor > IFNULL(sync_last_received_anchor, 0) //
 
 CREATE PROCEDURE Sales.sync_sp_Vendor_SelectIncrementalInserts(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.VendorId, t.VendorName, t.CreditRating, t.PreferredVendor FROM Sales.Vendor t
         WHERE NOT sync_initialized
         OR (t.sync_create_anchor > sync_last_received_anchor AND t.sync_create_anchor <= sync_new_received_anchor
-            AND NOT (t.sync_update_client <=> sync_client_id_binary));
-END //
+            AND NOT (t.sync_update_client <=> sync_client_id_binary)) //
 
 CREATE PROCEDURE Sales.sync_sp_Vendor_SelectIncrementalUpdates(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.VendorId, t.VendorName, t.CreditRating, t.PreferredVendor FROM Sales.Vendor t
         WHERE sync_initialized
         AND t.sync_update_anchor > sync_last_received_anchor AND t.sync_update_anchor <= sync_new_received_anchor
         AND t.sync_create_anchor <= sync_last_received_anchor
-        AND NOT (t.sync_update_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_update_client <=> sync_client_id_binary) //
 
 CREATE PROCEDURE Sales.sync_sp_Vendor_SelectIncrementalDeletes(sync_initialized BOOL,
     sync_last_received_anchor BIGINT, sync_client_id_binary VARBINARY(16), sync_new_received_anchor BIGINT)
-BEGIN
     SELECT t.VendorId FROM Sales.Vendor_tombstone t
         WHERE sync_initialized
         AND t.sync_delete_anchor > sync_last_received_anchor AND t.sync_delete_anchor <= sync_new_received_anchor
-        AND NOT (t.sync_delete_client <=> sync_client_id_binary);
-END //
+        AND NOT (t.sync_delete_client <=> sync_client_id_binary) //
 
 DELIMITER ;
