@@ -45,7 +45,7 @@ namespace Microsoft.Synchronization.Data.SqlServerCe
 
         internal Guid GetClientId()
         {
-            object clientId = this.Command("SELECT ClientId FROM __sync_client").ExecuteScalar();
+            object clientId = this.Execute("SELECT ClientId FROM __sync_client");
             if (clientId is byte[] bytes)
             {
                 return new Guid(bytes);
@@ -58,13 +58,13 @@ namespace Microsoft.Synchronization.Data.SqlServerCe
 
         internal long? GetAnchor(string tableName)
         {
-            object anchor = this.Command("SELECT Anchor FROM __sync_anchor WHERE TableName = $p0", tableName).ExecuteScalar();
+            object anchor = this.Execute("SELECT Anchor FROM __sync_anchor WHERE TableName = $p0", tableName);
             return anchor == null ? (long?)null : (long)anchor;
         }
 
         internal bool TableExists(string tableName)
         {
-            return this.Command("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = $p0", tableName).ExecuteScalar() is long count && count > 0;
+            return this.Execute("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = $p0", tableName) is long count && count > 0;
         }
 
         internal void CreateTable(string tableName, DataColumnCollection columns, string[] keys)
@@ -152,7 +152,8 @@ namespace Microsoft.Synchronization.Data.SqlServerCe
         private List<Dictionary<string, object>> Read(string sql, params object[] values)
         {
             List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
-            using (SqliteDataReader reader = this.Command(sql, values).ExecuteReader())
+            using (SqliteCommand command = this.Command(sql, values))
+            using (SqliteDataReader reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -169,11 +170,11 @@ namespace Microsoft.Synchronization.Data.SqlServerCe
             return rows;
         }
 
-        private void Execute(string sql, params object[] values)
+        private object Execute(string sql, params object[] values)
         {
             using (SqliteCommand command = this.Command(sql, values))
             {
-                command.ExecuteNonQuery();
+                return command.ExecuteScalar();
             }
         }
 

@@ -115,6 +115,21 @@ namespace SyncGenDemo.Tests
             Assert.Equal("local", Server("SELECT ArtifactName FROM dbo.Artifact WHERE ArtifactId = @p0", id));
         }
 
+        [Fact]
+        public void ReplacedTableKeepsConfigurationInStepAndIsSynchronizedWithoutASyncGroup()
+        {
+            Guid id = Guid.NewGuid();
+            Server("INSERT INTO Sales.Vendor (VendorId, VendorName) VALUES (@p0, 'v')", id);
+            SyncGenDemoSampleDataCacheSyncAgent agent = this.Agent();
+            agent.VendorSyncTable = new VendorSyncTable();
+
+            agent.Synchronize();
+
+            Assert.Equal(7, agent.Configuration.SyncTables.Count);
+            Assert.Same(agent.VendorSyncTable, agent.Configuration.SyncTables.Last());
+            Assert.Equal("v", this.Local("SELECT VendorName FROM Vendor WHERE VendorId = $p0", id));
+        }
+
         private SyncGenDemoSampleDataCacheSyncAgent Agent()
         {
             SyncGenDemoSampleDataCacheSyncAgent agent = new SyncGenDemoSampleDataCacheSyncAgent();
