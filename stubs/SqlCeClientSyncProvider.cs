@@ -35,11 +35,11 @@ namespace Microsoft.Synchronization.Data.SqlServerCe
         {
             this.transaction.Commit();
             this.transaction.Dispose();
-            this.transaction = null;
         }
 
         internal void Close()
         {
+            this.transaction = null;
             this.connection?.Dispose();
         }
 
