@@ -41,9 +41,9 @@ namespace SyncGenDemo
             this.InsertCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
             // Must be set by the procedure. A value of 0 makes the framework report a conflict for
             // this row.
-            SqlParameter sqlParameter138 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter138.Direction = System.Data.ParameterDirection.Output;
-            this.InsertCommand.Parameters.Add(sqlParameter138);
+            SqlParameter insertRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            insertRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.InsertCommand.Parameters.Add(insertRowCountParameter);
 
             this.DeleteCommand = new System.Data.SqlClient.SqlCommand();
             this.DeleteCommand.CommandText = "dbo.sync_sp_ArtifactDocument_ApplyDelete";
@@ -54,9 +54,9 @@ namespace SyncGenDemo
             // regardless of server changes.
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
-            SqlParameter sqlParameter137 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter137.Direction = System.Data.ParameterDirection.Output;
-            this.DeleteCommand.Parameters.Add(sqlParameter137);
+            SqlParameter deleteRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            deleteRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.DeleteCommand.Parameters.Add(deleteRowCountParameter);
 
             // Applies a client update of the file and name, with the same anchor and client-id
             // checks as the insert.
@@ -69,9 +69,9 @@ namespace SyncGenDemo
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter136 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter136.Direction = System.Data.ParameterDirection.Output;
-            this.UpdateCommand.Parameters.Add(sqlParameter136);
+            SqlParameter updateRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            updateRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.UpdateCommand.Parameters.Add(updateRowCountParameter);
 
             // Called only when an apply affects 0 rows. It looks up the deleted server row so the
             // conflict type can be determined.

@@ -48,9 +48,9 @@ namespace SyncGenDemo
             // The framework reads this output after the call. A value of 0 is treated as a failed
             // apply and raised as a conflict, so the procedure must set it to the number of rows
             // affected.
-            SqlParameter sqlParameter129 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter129.Direction = System.Data.ParameterDirection.Output;
-            this.InsertCommand.Parameters.Add(sqlParameter129);
+            SqlParameter insertRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            insertRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.InsertCommand.Parameters.Add(insertRowCountParameter);
 
             this.DeleteCommand = new System.Data.SqlClient.SqlCommand();
             this.DeleteCommand.CommandText = "dbo.sync_sp_Artifact_ApplyDelete";
@@ -61,9 +61,9 @@ namespace SyncGenDemo
             // expected to apply the delete even if the server row changed since the last anchor.
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
-            SqlParameter sqlParameter128 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter128.Direction = System.Data.ParameterDirection.Output;
-            this.DeleteCommand.Parameters.Add(sqlParameter128);
+            SqlParameter deleteRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            deleteRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.DeleteCommand.Parameters.Add(deleteRowCountParameter);
 
             // Applies a client update. It takes the same columns as the insert, plus force write
             // for conflict retries.
@@ -76,9 +76,9 @@ namespace SyncGenDemo
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter127 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter127.Direction = System.Data.ParameterDirection.Output;
-            this.UpdateCommand.Parameters.Add(sqlParameter127);
+            SqlParameter updateRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            updateRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.UpdateCommand.Parameters.Add(updateRowCountParameter);
 
             // Used only after an apply reports 0 rows. It returns the server-side deleted row for
             // the key, so the conflict can be classified as a client update against a server

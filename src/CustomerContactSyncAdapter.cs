@@ -32,9 +32,9 @@ namespace SyncGenDemo
             this.InsertCommand.Parameters.Add(new SqlParameter("@PhoneNumber", SqlDbType.NVarChar));
             this.InsertCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.InsertCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter162 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter162.Direction = System.Data.ParameterDirection.Output;
-            this.InsertCommand.Parameters.Add(sqlParameter162);
+            SqlParameter insertRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            insertRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.InsertCommand.Parameters.Add(insertRowCountParameter);
 
             this.DeleteCommand = new System.Data.SqlClient.SqlCommand();
             this.DeleteCommand.CommandText = "Sales.sync_sp_CustomerContact_ApplyDelete";
@@ -44,9 +44,9 @@ namespace SyncGenDemo
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
-            SqlParameter sqlParameter161 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter161.Direction = System.Data.ParameterDirection.Output;
-            this.DeleteCommand.Parameters.Add(sqlParameter161);
+            SqlParameter deleteRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            deleteRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.DeleteCommand.Parameters.Add(deleteRowCountParameter);
 
             this.UpdateCommand = new System.Data.SqlClient.SqlCommand();
             this.UpdateCommand.CommandText = "Sales.sync_sp_CustomerContact_ApplyUpdate";
@@ -57,9 +57,9 @@ namespace SyncGenDemo
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter160 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter160.Direction = System.Data.ParameterDirection.Output;
-            this.UpdateCommand.Parameters.Add(sqlParameter160);
+            SqlParameter updateRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            updateRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.UpdateCommand.Parameters.Add(updateRowCountParameter);
 
             this.SelectConflictDeletedRowsCommand = new System.Data.SqlClient.SqlCommand();
             this.SelectConflictDeletedRowsCommand.CommandText = "Sales.sync_sp_CustomerContact_GetDeleteConflict";

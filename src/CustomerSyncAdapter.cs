@@ -43,9 +43,9 @@ namespace SyncGenDemo
             this.InsertCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
             // A value of 0 rows is reported by the framework as a conflict, so the procedure must
             // return the real row count.
-            SqlParameter sqlParameter191 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter191.Direction = System.Data.ParameterDirection.Output;
-            this.InsertCommand.Parameters.Add(sqlParameter191);
+            SqlParameter insertRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            insertRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.InsertCommand.Parameters.Add(insertRowCountParameter);
 
             // Deletes are keyed by @CustomerId only. No other column is needed to remove the row.
             this.DeleteCommand = new System.Data.SqlClient.SqlCommand();
@@ -57,9 +57,9 @@ namespace SyncGenDemo
             // delete regardless of server changes.
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
-            SqlParameter sqlParameter190 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter190.Direction = System.Data.ParameterDirection.Output;
-            this.DeleteCommand.Parameters.Add(sqlParameter190);
+            SqlParameter deleteRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            deleteRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.DeleteCommand.Parameters.Add(deleteRowCountParameter);
 
             // Applies a client update of every customer column, including the artifact link.
             this.UpdateCommand = new System.Data.SqlClient.SqlCommand();
@@ -73,9 +73,9 @@ namespace SyncGenDemo
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter189 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter189.Direction = System.Data.ParameterDirection.Output;
-            this.UpdateCommand.Parameters.Add(sqlParameter189);
+            SqlParameter updateRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            updateRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.UpdateCommand.Parameters.Add(updateRowCountParameter);
 
             // Runs after a failed apply to find a server-side delete of this customer, so the
             // conflict can be classified.

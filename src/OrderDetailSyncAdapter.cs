@@ -33,9 +33,9 @@ namespace SyncGenDemo
             this.InsertCommand.Parameters.Add(new SqlParameter("@Quantity", SqlDbType.Int));
             this.InsertCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.InsertCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter182 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter182.Direction = System.Data.ParameterDirection.Output;
-            this.InsertCommand.Parameters.Add(sqlParameter182);
+            SqlParameter insertRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            insertRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.InsertCommand.Parameters.Add(insertRowCountParameter);
 
             this.DeleteCommand = new System.Data.SqlClient.SqlCommand();
             this.DeleteCommand.CommandText = "Sales.sync_sp_OrderDetail_ApplyDelete";
@@ -45,9 +45,9 @@ namespace SyncGenDemo
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.DeleteCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
-            SqlParameter sqlParameter181 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter181.Direction = System.Data.ParameterDirection.Output;
-            this.DeleteCommand.Parameters.Add(sqlParameter181);
+            SqlParameter deleteRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            deleteRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.DeleteCommand.Parameters.Add(deleteRowCountParameter);
 
             this.UpdateCommand = new System.Data.SqlClient.SqlCommand();
             this.UpdateCommand.CommandText = "Sales.sync_sp_OrderDetail_ApplyUpdate";
@@ -59,9 +59,9 @@ namespace SyncGenDemo
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             this.UpdateCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter sqlParameter180 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            sqlParameter180.Direction = System.Data.ParameterDirection.Output;
-            this.UpdateCommand.Parameters.Add(sqlParameter180);
+            SqlParameter updateRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            updateRowCountParameter.Direction = System.Data.ParameterDirection.Output;
+            this.UpdateCommand.Parameters.Add(updateRowCountParameter);
 
             this.SelectConflictDeletedRowsCommand = new System.Data.SqlClient.SqlCommand();
             this.SelectConflictDeletedRowsCommand.CommandText = "Sales.sync_sp_OrderDetail_GetDeleteConflict";

@@ -139,11 +139,11 @@ namespace SyncGenDemo
             // resolves through the connection's default schema.
             this.SelectNewAnchorCommand.CommandText = "sync_sp_SelectNewAnchor";
             this.SelectNewAnchorCommand.CommandType = System.Data.CommandType.StoredProcedure;
-            SqlParameter p = new SqlParameter("@sync_new_received_anchor", SqlDbType.BigInt);
+            SqlParameter newAnchorParameter = new SqlParameter("@sync_new_received_anchor", SqlDbType.BigInt);
 			// Must stay an output parameter; the framework reads the new anchor from it after the
 			// call.
-			p.Direction = ParameterDirection.Output;
-            this.SelectNewAnchorCommand.Parameters.Add(p);
+			newAnchorParameter.Direction = ParameterDirection.Output;
+            this.SelectNewAnchorCommand.Parameters.Add(newAnchorParameter);
         }
     }
 

@@ -51,9 +51,9 @@ namespace SyncGenDemo
             // The client id lets the server record who made the change, so the incremental selects
             // can leave out rows this client sent itself.
             InsertCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter p = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            p.Direction = ParameterDirection.Output;
-            InsertCommand.Parameters.Add(p);
+            SqlParameter insertRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            insertRowCountParameter.Direction = ParameterDirection.Output;
+            InsertCommand.Parameters.Add(insertRowCountParameter);
 
             this.DeleteCommand = new SqlCommand();
             DeleteCommand.CommandText = "Sales.sync_sp_Vendor_ApplyDelete";
@@ -64,9 +64,9 @@ namespace SyncGenDemo
             // client's version can write over the server row anyway; insert has no such flag.
             DeleteCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             DeleteCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
-            SqlParameter p1 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            p1.Direction = ParameterDirection.Output;
-            DeleteCommand.Parameters.Add(p1);
+            SqlParameter deleteRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            deleteRowCountParameter.Direction = ParameterDirection.Output;
+            DeleteCommand.Parameters.Add(deleteRowCountParameter);
 
             this.UpdateCommand = new SqlCommand();
             UpdateCommand.CommandText = "Sales.sync_sp_Vendor_ApplyUpdate";
@@ -78,9 +78,9 @@ namespace SyncGenDemo
             UpdateCommand.Parameters.Add(new SqlParameter("@sync_force_write", SqlDbType.Bit));
             UpdateCommand.Parameters.Add(new SqlParameter("@sync_last_received_anchor", SqlDbType.BigInt));
             UpdateCommand.Parameters.Add(new SqlParameter("@sync_client_id_binary", SqlDbType.VarBinary));
-            SqlParameter p2 = new SqlParameter("@sync_row_count", SqlDbType.Int);
-            p2.Direction = ParameterDirection.Output;
-            UpdateCommand.Parameters.Add(p2);
+            SqlParameter updateRowCountParameter = new SqlParameter("@sync_row_count", SqlDbType.Int);
+            updateRowCountParameter.Direction = ParameterDirection.Output;
+            UpdateCommand.Parameters.Add(updateRowCountParameter);
 
             // The conflict lookups return the server's current row for the key so both versions
             // can be shown when a conflict is raised.
