@@ -27,10 +27,9 @@ namespace SyncGenDemo
 
         public SyncGenDemoSampleDataCacheCacheServerSyncProvider()
         {
-            String connString = SyncGenDemo.Properties.Settings.Default.ServerConnectionString;
             // The connection is set before the adapters are added; all their commands run on this
             // provider's connection.
-            this.InitializeConnection(connString);
+            this.InitializeConnection(SyncGenDemo.Properties.Settings.Default.ServerConnectionString);
 
             this.InitializeSyncAdapters();
             this.InitializeNewAnchorCommand();
