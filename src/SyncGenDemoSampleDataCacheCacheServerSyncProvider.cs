@@ -97,36 +97,27 @@ namespace SyncGenDemo
 
         private void InitializeSyncAdapters()
         {
-            // Each field is assigned twice; the property setter replaces the first instance, so
-            // only the second object is added to SyncAdapters and held by the field.
             this._ArtifactSyncAdapter = new ArtifactSyncAdapter();
-            ArtifactSyncAdapter = new ArtifactSyncAdapter();
             // Adapters are added in the order Artifact, ArtifactDocument, Customer,
             // CustomerContact, OrderDetail, OrderHeader, Vendor.
             this.SyncAdapters.Add(this.ArtifactSyncAdapter);
 
             this._ArtifactDocumentSyncAdapter = new ArtifactDocumentSyncAdapter();
-            ArtifactDocumentSyncAdapter = new ArtifactDocumentSyncAdapter();
             this.SyncAdapters.Add(this.ArtifactDocumentSyncAdapter);
 
             this._CustomerSyncAdapter = new CustomerSyncAdapter();
-            CustomerSyncAdapter = new CustomerSyncAdapter();
             this.SyncAdapters.Add(this.CustomerSyncAdapter);
 
             this._CustomerContactSyncAdapter = new CustomerContactSyncAdapter();
-            CustomerContactSyncAdapter = new CustomerContactSyncAdapter();
             this.SyncAdapters.Add(this.CustomerContactSyncAdapter);
 
             this._OrderDetailSyncAdapter = new OrderDetailSyncAdapter();
-            OrderDetailSyncAdapter = new OrderDetailSyncAdapter();
             this.SyncAdapters.Add(this.OrderDetailSyncAdapter);
 
             this._OrderHeaderSyncAdapter = new OrderHeaderSyncAdapter();
-            OrderHeaderSyncAdapter = new OrderHeaderSyncAdapter();
             this.SyncAdapters.Add(this.OrderHeaderSyncAdapter);
 
             this._VendorSyncAdapter = new VendorSyncAdapter();
-            VendorSyncAdapter = new VendorSyncAdapter();
             this.SyncAdapters.Add(this.VendorSyncAdapter);
 
         }
